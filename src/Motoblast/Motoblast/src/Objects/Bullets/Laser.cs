@@ -1,0 +1,31 @@
+#region Using Statements
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Audio;
+using Microsoft.Xna.Framework.Content;
+using Microsoft.Xna.Framework.GamerServices;
+using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Input;
+using Microsoft.Xna.Framework.Net;
+using Microsoft.Xna.Framework.Storage;
+using FarseerPhysics;
+using FarseerPhysics.Dynamics;
+using FarseerPhysics.Dynamics.Contacts;
+using FarseerPhysics.Factories;
+#endregion
+
+namespace Motoblast
+{
+    /// <summary>
+    /// Another enemy bullet type, the Laser.
+    /// </summary>
+    public sealed class Laser : Bullet
+    {
+        public Laser(Vector3 origin, Vector3 direction, bool playerOwned) :
+            base(origin, direction, playerOwned)
+        {
+            type = BulletType.Laser;
+        }
+
+    }
+
+}

@@ -1,0 +1,9 @@
+namespace Motoblast
+{
+    public enum MissionState
+    {
+        Lost,
+        Ongoing,
+        Won
+    }
+}

@@ -1,0 +1,12 @@
+namespace Motoblast
+{
+    /// <summary>
+    /// Different scrap fragment sizes.
+    /// </summary>
+    public enum ScrapType
+    {
+        Large = 0,
+        Medium,
+        Small
+    }
+}
