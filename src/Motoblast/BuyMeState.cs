@@ -5,8 +5,6 @@ using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.GamerServices;
 using XELibrary;
-using Input;
-using Achievements;
 
 namespace Motoblast {
 	/// <summary>

@@ -8,7 +8,6 @@ using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
 
 using XELibrary;
-using XELibrary.Cameras;
 using Microsoft.Xna.Framework.GamerServices;
 
 namespace Motoblast

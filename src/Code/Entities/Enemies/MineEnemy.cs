@@ -7,7 +7,6 @@ using FarseerPhysics.Factories;
 using XELibrary;
 using FarseerPhysics.Dynamics;
 using FarseerPhysics.Collision;
-using FarseerPhysics.DebugViews;
 using FarseerPhysics.Dynamics.Contacts;
 
 namespace Motoblast
