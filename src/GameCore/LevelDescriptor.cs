@@ -154,7 +154,7 @@ namespace Motoblast
 
             //opening the file for level creation
             XDocument document = new XDocument();
-            document = XDocument.Load(filename);
+            document = XDocument.Load(TitleContainer.OpenStream(filename));
             XElement levelfile = document.Element("level");
 
             // Player start position and mission settings.

@@ -81,6 +81,7 @@ namespace Motoblast
             graphics.PreferredBackBufferWidth = 1280;
             graphics.PreferredBackBufferHeight = 720;
             graphics.PreferMultiSampling = true;
+            graphics.PreparingDeviceSettings += graphics_PreparingDeviceSettings;
             graphics.SynchronizeWithVerticalRetrace = true;
             Content.RootDirectory = "Content";
 
@@ -134,7 +135,7 @@ namespace Motoblast
 
         protected override void UnloadContent()
         {
-            Driver.physicsThread.Abort();
+            Driver.physicsThread = null; Driver.startComputationEvent.Set();
         }
 
         protected override void Update(GameTime gameTime)
@@ -212,6 +213,7 @@ namespace Motoblast
         private void graphics_PreparingDeviceSettings(object sender, PreparingDeviceSettingsEventArgs e)
         {
             PresentationParameters pp = e.GraphicsDeviceInformation.PresentationParameters;
+            pp.MultiSampleCount = 4; // MonoGame asks for 32 samples before the device exists
         }
 
 

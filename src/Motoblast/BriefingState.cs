@@ -8,7 +8,7 @@ using Microsoft.Xna.Framework.Input;
 
 namespace Motoblast
 {
-    public interface IBriefingState
+    public interface IBriefingState : XELibrary.IGameState
     {
         void StartBriefing(int mission);
     };

@@ -54,7 +54,7 @@ namespace Motoblast
                     break;
 
                 case SceneState.Score:
-                    OurGame.LevelWonState.SetScore(this.currentMission + 1, this.perf, this.difficulty, this.difficultyFactor);
+                    OurGame.LevelWonState.SetScore(this.currentMission, this.perf, this.difficulty, this.difficultyFactor);
                     Moto.RequestSave();
                     GameManager.PopState();
                     GameManager.PushState(OurGame.LevelWonState.Value);

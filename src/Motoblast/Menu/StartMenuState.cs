@@ -27,7 +27,7 @@ namespace Motoblast
 
         public override void Update(GameTime gameTime)
         {
-            if (Motoblast.Input.ButtonHandler.WasButtonPressed(Moto.CurrentIndex, Buttons.A))
+            if (Input.ButtonHandler.WasButtonPressed(Moto.CurrentIndex, Buttons.A))
             {
                 switch (((EntrySelect) base.selected))
                 {
@@ -69,13 +69,13 @@ namespace Motoblast
                 this.SetSound();
                 Moto.gameHasBeenLoaded = false;
             }
-            if (Motoblast.Input.WasPressed(Moto.CurrentIndex, Buttons.Back, Keys.Enter))
+            if (Input.WasPressed(Moto.CurrentIndex, Buttons.Back, Keys.Enter))
             {
                 OurGame.PlayingState.LoadLevel("\\Levels\\mission02.xml");
                 GameManager.PushState(OurGame.SingleMissionState.Value);
                 OurGame.SingleMissionState.StartSingleMission(2);
             }
-            Motoblast.Input.ButtonHandler.WasButtonPressed(Moto.CurrentIndex, Buttons.RightShoulder);
+            Input.ButtonHandler.WasButtonPressed(Moto.CurrentIndex, Buttons.RightShoulder);
             base.Update(gameTime);
         }
 

@@ -604,7 +604,7 @@ namespace Motoblast
                                     // MG or Rocket decision
                                     if (enemy.AttackDirection.Y > 0)
                                     {
-                                        if (enemy.Type == EnemyType.BossFortressAggro)
+                                        if (((BossFortress)enemy).aggressiveMode)
                                         {
                                             AddMissile(enemy.AttackOrigin, Params.BOSS_FORTRESS_DAMAGE_MISSILE, enemy.AttackDirection*10f, true, 1f);
                                         }

@@ -360,7 +360,7 @@ namespace Motoblast
         private void LoadDialogs(string filename, XDocument document)
         {
             dialogs.Clear();
-            document = XDocument.Load(filename);
+            document = XDocument.Load(TitleContainer.OpenStream(filename));
             XElement dialogFile = document.Element("dialogfile");
 
             foreach (XElement dialog in dialogFile.Descendants("dialog"))

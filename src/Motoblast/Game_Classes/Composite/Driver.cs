@@ -369,8 +369,10 @@ namespace Motoblast
 
         private void run(){
             Thread t = Thread.CurrentThread;
+#if XBOX
             t.SetProcessorAffinity(new int[] { 5 });
-            while (true)
+#endif
+            while (physicsThread == t)
             {
                 PhysicsComputation();
             }
@@ -380,6 +382,7 @@ namespace Motoblast
         {
             ThreadStart threadStart = run;
             physicsThread = new Thread(threadStart);
+            physicsThread.IsBackground = true;
             physicsThread.Start();
         }
 

@@ -12,7 +12,7 @@ using XELibrary;
 
 #region Enums
 
-public enum DifficultySetting { Easy, Medium, Hard };
+public enum DifficultySetting { Easy, Medium, Hard, Unset };
 public enum MissionState { Won, Lost, Aborted};
 
 #endregion

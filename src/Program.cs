@@ -1,0 +1,17 @@
+namespace Motoblast
+{
+    static class Program
+    {
+        /// <summary>
+        /// The main entry point for the application.
+        /// </summary>
+        static void Main()
+        {
+            using (Moto game = new Moto())
+            {
+                game.Components.Add(new Stubs.VirtualGamePad(game));
+                game.Run();
+            }
+        }
+    }
+}

@@ -1,0 +1,8 @@
+using XELibrary;
+
+namespace Motoblast
+{
+    public interface ICampaignMenuState : IGameState
+    {
+    }
+}
