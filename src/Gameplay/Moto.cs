@@ -213,7 +213,7 @@ namespace Motoblast
         private void graphics_PreparingDeviceSettings(object sender, PreparingDeviceSettingsEventArgs e)
         {
             PresentationParameters pp = e.GraphicsDeviceInformation.PresentationParameters;
-            pp.MultiSampleCount = 4; // MonoGame asks for 32 samples before the device exists
+            pp.MultiSampleCount = Math.Min(pp.MultiSampleCount, 4); // MonoGame asks for 32 samples before the device exists
         }
 
 

@@ -59,10 +59,16 @@ namespace Motoblast.Stubs
             setAxis(joystick, 1, Axis(keys, Keys.Up, Keys.Down));
             setAxis(joystick, 2, Axis(keys, Keys.J, Keys.L));
             setAxis(joystick, 3, Axis(keys, Keys.I, Keys.K));
-            setAxis(joystick, 4, Axis(keys, Keys.None, Keys.Z));
-            setAxis(joystick, 5, Axis(keys, Keys.None, Keys.C));
+            setAxis(joystick, 4, Trigger(keys, Keys.Z));
+            setAxis(joystick, 5, Trigger(keys, Keys.C));
             update(); // the pad reads the new values from the next frame on, also where no event loop runs
             base.Update(gameTime);
+        }
+
+        // SDL reads a trigger's whole axis range: released is the axis minimum.
+        static short Trigger(KeyboardState keys, Keys key)
+        {
+            return keys.IsKeyDown(key) ? short.MaxValue : short.MinValue;
         }
 
         static short Axis(KeyboardState keys, Keys negative, Keys positive)

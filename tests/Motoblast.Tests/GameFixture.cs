@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Reflection;
+using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Storage;
@@ -12,22 +14,26 @@ using Xunit;
 namespace Motoblast.Tests
 {
     /// <summary>
-    /// One running game for the job tests, joined as Program joins it; frames are run one at a time
-    /// and the keyboard is handed to the gamepad stand-in.
+    /// One running game for the job tests, joined as Program joins it. Each frame is one update and one draw
+    /// of 1/60 s game time, however long the software renderer takes; the keyboard is handed to the gamepad stand-in.
     /// </summary>
     public sealed class GameFixture : IDisposable
     {
         public readonly Moto Game;
         public readonly VirtualGamePad Pad;
+        readonly GameTime time = new GameTime();
+        static readonly MethodInfo doUpdate = typeof(Game).GetMethod("DoUpdate", BindingFlags.NonPublic | BindingFlags.Instance);
+        static readonly MethodInfo doDraw = typeof(Game).GetMethod("DoDraw", BindingFlags.NonPublic | BindingFlags.Instance);
 
         public GameFixture()
         {
             StorageDevice.RootDirectory = Path.Combine(Path.GetTempPath(), "motoblast-tests-" + Guid.NewGuid().ToString("N"));
             Game = new Moto();
+            Game.graphics.PreferMultiSampling = false; // llvmpipe crashes in some multisampled draws; tests draw without
             Pad = new VirtualGamePad(Game);
             Game.Components.Add(Pad);
             Pad.ReadKeyboard = () => new KeyboardState();
-            Frames(2);
+            Game.RunOneFrame();
         }
 
         public GameStateManager Manager
@@ -43,7 +49,15 @@ namespace Motoblast.Tests
         public void Frames(int count)
         {
             for (int i = 0; i < count; i++)
-                Game.RunOneFrame();
+                Frame();
+        }
+
+        void Frame()
+        {
+            time.ElapsedGameTime = TimeSpan.FromTicks(TimeSpan.TicksPerSecond / 60);
+            time.TotalGameTime += time.ElapsedGameTime;
+            doUpdate.Invoke(Game, new object[] { time });
+            doDraw.Invoke(Game, new object[] { time });
         }
 
         /// <summary>Holds the keys for a few frames, then lets go.</summary>
@@ -59,7 +73,7 @@ namespace Motoblast.Tests
         public bool RunUntil(Func<bool> condition, int maxFrames)
         {
             for (int i = 0; i < maxFrames && !condition(); i++)
-                Game.RunOneFrame();
+                Frame();
             return condition();
         }
 
@@ -71,6 +85,21 @@ namespace Motoblast.Tests
             Frames(2);
             Press(Keys.Tab);
             Assert.True(RunUntil(() => State == Game.StartMenuState.Value, 30));
+            Frames(2); // the save game is loaded
+        }
+
+        /// <summary>Presses the keys until the state is on top, at most the given number of times.</summary>
+        public bool PressUntil(Func<bool> condition, int maxPresses, params Keys[] keys)
+        {
+            for (int i = 0; i < maxPresses && !condition(); i++)
+                Press(keys);
+            return condition();
+        }
+
+        /// <summary>A private field of the game's own objects.</summary>
+        public static T Field<T>(object target, string name)
+        {
+            return (T)target.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(target);
         }
 
         public void Dispose()

@@ -29,11 +29,11 @@ namespace Motoblast
         }
 
         /// <summary>
-        /// A mission is unlocked once it has been won.
+        /// A mission is unlocked once the campaign has gone past it or it has a score.
         /// </summary>
         private static bool IsUnlocked(int mission)
         {
-            return Moto.missionScores[mission - 1] > 0;
+            return mission < Moto.currentCampaignMission || Moto.missionScores[mission - 1] > 0;
         }
 
         public override void Update(GameTime gameTime)
@@ -70,7 +70,7 @@ namespace Motoblast
             for (int i = 0; i < explanations.Length; i++)
                 explanations[i] = IsUnlocked(i + 1)
                     ? "Best score: " + Moto.missionScores[i] + "   Rating: " + Moto.missionRatings[i]
-                    : "Win this mission in the campaign to unlock it.";
+                    : "Play this mission in the campaign to unlock it.";
         }
 
         protected override void LoadContent()
