@@ -31,5 +31,25 @@ namespace Motoblast.Tests
             game.Frames(1);
             Assert.False(audio.IsPlaying("musicpulse"));
         }
+
+        /// <summary>A looping cue plays until stopped; a dialog cue holds while paused and goes on when resumed.</summary>
+        [Fact]
+        public void CuesPlayUntilStoppedAndDialogsHoldWhilePaused()
+        {
+            AudioManager audio = (AudioManager)game.Game.Services.GetService(typeof(IAudioManager));
+            audio.Play("crabsong");
+            game.Frames(30);
+            Assert.True(audio.IsPlaying("crabsong"));
+            audio.Stop("crabsong");
+            game.Frames(1);
+            Assert.False(audio.IsPlaying("crabsong"));
+
+            audio.Play("101");
+            audio.Pause("101");
+            game.Frames(30);
+            Assert.True(audio.IsPaused("101"));
+            audio.Resume("101");
+            Assert.False(audio.IsPaused("101"));
+        }
     }
 }
