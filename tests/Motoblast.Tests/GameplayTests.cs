@@ -80,6 +80,21 @@ namespace Motoblast.Tests
         }
 
         [Fact]
+        public void FirstTutorialCanBeDrivenToItsEnd()
+        {
+            game.ToMainMenu();
+            game.Press(Keys.Space);
+            game.Press(Keys.G);
+            game.Press(Keys.Space);
+            game.Press(Keys.Space);
+            Assert.True(game.PressUntil(() => game.State == game.Game.PlayingState.Value, 80, Keys.E, Keys.Space));
+            game.Pad.ReadKeyboard = () => new KeyboardState(Keys.C);
+            bool won = game.RunUntil(() => Playing.GetPlayerPerformance().missionState == MissionState.Won, 3000);
+            game.Pad.ReadKeyboard = () => new KeyboardState();
+            Assert.True(won);
+        }
+
+        [Fact]
         public void StartPausesTheGame()
         {
             StartMission();
