@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
@@ -94,6 +95,18 @@ namespace Motoblast.Tests
             for (int i = 0; i < maxPresses && !condition(); i++)
                 Press(keys);
             return condition();
+        }
+
+        /// <summary>Puts a tank just ahead of the bike in the running level and shoots at it until one enemy is destroyed.</summary>
+        public void ShootATank()
+        {
+            PlayingState playing = (PlayingState)Game.PlayingState;
+            Driver driver = (Driver)Game.Services.GetService(typeof(IDriver));
+            Vector3 bike = driver.getBikePosition();
+            Assert.True(Game.Components.OfType<EnemyManager>().Single().AddEnemy(EnemyType.Tank, new Vector2(bike.X + 120, bike.Y)));
+            Pad.ReadKeyboard = () => new KeyboardState(Keys.L);
+            RunUntil(() => Field<int>(playing, "enemiesDestroyed") > 0, 180);
+            Pad.ReadKeyboard = () => new KeyboardState();
         }
 
         /// <summary>A private field of the game's own objects.</summary>

@@ -56,13 +56,7 @@ namespace Motoblast.Tests
         public void PlayerShotsDestroyAnEnemy()
         {
             StartMission();
-            EnemyManager enemies = game.Game.Components.OfType<EnemyManager>().Single();
-            Vector3 bike = Driver.getBikePosition();
-            Assert.True(enemies.AddEnemy(EnemyType.Tank, new Vector2(bike.X + 120, bike.Y)));
-
-            game.Pad.ReadKeyboard = () => new KeyboardState(Keys.L);
-            game.RunUntil(() => GameFixture.Field<int>(Playing, "enemiesDestroyed") > 0, 180);
-            game.Pad.ReadKeyboard = () => new KeyboardState();
+            game.ShootATank();
             Assert.Equal(1, GameFixture.Field<int>(Playing, "enemiesDestroyed"));
         }
 

@@ -1,6 +1,4 @@
 using System.IO;
-using System.Linq;
-using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Storage;
@@ -19,16 +17,12 @@ namespace Motoblast.Tests
             this.game = game;
         }
 
-        /// <summary>Kills a tank in the running level for a score, then wins the mission.</summary>
+        /// <summary>Destroys a tank in the running level for a score, then wins the mission.</summary>
         int ScoreAndWin()
         {
             PlayingState playing = (PlayingState)game.Game.PlayingState;
-            Driver driver = (Driver)game.Game.Services.GetService(typeof(IDriver));
-            Vector3 bike = driver.getBikePosition();
-            Assert.True(game.Game.Components.OfType<EnemyManager>().Single().AddEnemy(EnemyType.Tank, new Vector2(bike.X + 120, bike.Y)));
-            game.Pad.ReadKeyboard = () => new KeyboardState(Keys.L);
-            Assert.True(game.RunUntil(() => playing.GetPlayerPerformance().score > 0, 180));
-            game.Pad.ReadKeyboard = () => new KeyboardState();
+            game.ShootATank();
+            Assert.True(game.RunUntil(() => playing.GetPlayerPerformance().score > 0, 10));
             playing.SetMissionWon();
             return playing.GetPlayerPerformance().score;
         }
