@@ -1,11 +1,14 @@
+using System;
+using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
 
 namespace Motoblast.Tests
 {
-    /// <summary>Jobs of a running level, started from the main menu's mission shortcut (Back) on Easy.</summary>
+    /// <summary>Jobs of a running level, started from the main menu's mission shortcut (Back) on Easy, or from mission select.</summary>
     [Collection("Game")]
     public class GameplayTests
     {
@@ -36,6 +39,45 @@ namespace Motoblast.Tests
             game.Frames(60);
         }
 
+        EnemyManager Enemies
+        {
+            get { return game.Game.Components.OfType<EnemyManager>().Single(); }
+        }
+
+        Enemy Alive(EnemyType type)
+        {
+            return GameFixture.Field<List<Enemy>>(Enemies, "Enemies").Single(e => e.Type == type && e.State != EnStates.Dead);
+        }
+
+        void StartSingleMission(int mission)
+        {
+            game.ToMainMenu();
+            Guide.IsTrialMode = false;
+            Moto.currentCampaignMission = 21;
+            game.Press(Keys.G);
+            game.Press(Keys.Space);
+            for (int i = 1; i < mission; i++)
+                game.Press(Keys.G);
+            game.Press(Keys.Space);
+            game.Press(Keys.Space);
+            Assert.True(game.RunUntil(() => game.State == game.Game.PlayingState.Value, 60));
+            game.Frames(30);
+        }
+
+        /// <summary>The right stick towards the enemy (firing at it), with the throttle held while it is ahead.</summary>
+        Keys[] Hunt(Enemy enemy)
+        {
+            Vector3 d = enemy.Position - Driver.getBikePosition();
+            List<Keys> keys = new List<Keys>();
+            double angle = Math.Atan2(d.Y, d.X);
+            if (d.X > 0) keys.Add(Keys.C);
+            if (Math.Cos(angle) > 0.38) keys.Add(Keys.L);
+            if (Math.Cos(angle) < -0.38) keys.Add(Keys.J);
+            if (Math.Sin(angle) > 0.38) keys.Add(Keys.I);
+            if (Math.Sin(angle) < -0.38) keys.Add(Keys.K);
+            return keys.ToArray();
+        }
+
         [Fact]
         public void BikeLandsOnTheTerrainAndDrivesAlongIt()
         {
@@ -64,9 +106,8 @@ namespace Motoblast.Tests
         public void AMineInTheWayLowersThePlayersHealth()
         {
             StartMission();
-            EnemyManager enemies = game.Game.Components.OfType<EnemyManager>().Single();
             Vector3 bike = Driver.getBikePosition();
-            Assert.True(enemies.AddEnemy(EnemyType.Mine, new Vector2(bike.X + 60, bike.Y + 5)));
+            Assert.True(Enemies.AddEnemy(EnemyType.Mine, new Vector2(bike.X + 60, bike.Y + 5)));
             game.Pad.ReadKeyboard = () => new KeyboardState(Keys.C);
             bool hurt = game.RunUntil(() => GameFixture.Field<float>(Playing, "playerHealth") < 100, 120);
             game.Pad.ReadKeyboard = () => new KeyboardState();
@@ -94,6 +135,52 @@ namespace Motoblast.Tests
             StartMission();
             game.Press(Keys.Tab);
             Assert.True(game.RunUntil(() => game.State == game.Game.PauseMenuState.Value, 10));
+        }
+
+        [Fact]
+        public void APlaneFliesInFromBehindBombsAndIsShotDown()
+        {
+            StartSingleMission(3);
+            Vector3 bike = Driver.getBikePosition();
+            Assert.True(Enemies.AddEnemy(EnemyType.Plane, new Vector2(bike.X - 300, bike.Y + 100)));
+            Enemy plane = Alive(EnemyType.Plane);
+            BulletManager bullets = game.Game.Components.OfType<BulletManager>().Single();
+            Assert.True(game.RunUntil(() => GameFixture.Field<int>(bullets, "bombsActive") > 0, 120));
+            Assert.True(plane.Position.X > bike.X - 300);
+
+            game.Pad.ReadKeyboard = () => new KeyboardState(Hunt(plane).Where(k => k != Keys.C).ToArray());
+            bool crashed = game.RunUntil(() => plane.State == EnStates.Dead, 600);
+            game.Pad.ReadKeyboard = () => new KeyboardState();
+            Assert.True(crashed);
+            Assert.Equal(1, GameFixture.Field<int>(Playing, "enemiesDestroyed"));
+        }
+
+        [Fact]
+        public void TheBossBomberIsPursuedAndShotDownToWin()
+        {
+            StartSingleMission(16);
+            Enemy boss = Alive(EnemyType.BossBomber);
+            Assert.True(boss.Position.X > Driver.getBikePosition().X + 500);
+            Enemies.SetBossHealth(20, EnemyType.BossBomber);
+            game.Pad.ReadKeyboard = () => new KeyboardState(Hunt(boss));
+            bool won = game.RunUntil(() => Playing.GetPlayerPerformance().missionState == MissionState.Won, 900);
+            game.Pad.ReadKeyboard = () => new KeyboardState();
+            Assert.True(won);
+            Assert.NotEqual(EnStates.Alive, boss.State);
+        }
+
+        [Fact]
+        public void TheAggressiveFortressChasesThePlayer()
+        {
+            StartSingleMission(18);
+            BossFortress fortress = (BossFortress)Alive(EnemyType.BossFortress);
+            Assert.True(fortress.aggressiveMode);
+            game.Pad.ReadKeyboard = () => new KeyboardState(Keys.C);
+            game.Frames(300);
+            game.Pad.ReadKeyboard = () => new KeyboardState();
+            float bike = Driver.getBikePosition().X;
+            Assert.True(bike > 600);
+            Assert.InRange(fortress.Position.X, bike - 400, bike + 100);
         }
     }
 }
