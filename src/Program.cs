@@ -9,6 +9,7 @@ namespace Motoblast
         {
             using (Moto game = new Moto())
             {
+                game.graphics.PreferMultiSampling = false; // Mesa's software renderer crashes in multisampled draws
                 game.Components.Add(new Stubs.VirtualGamePad(game));
                 game.Run();
             }

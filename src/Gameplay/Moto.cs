@@ -81,7 +81,6 @@ namespace Motoblast
             graphics.PreferredBackBufferWidth = 1280;
             graphics.PreferredBackBufferHeight = 720;
             graphics.PreferMultiSampling = true;
-            graphics.PreparingDeviceSettings += graphics_PreparingDeviceSettings;
             graphics.SynchronizeWithVerticalRetrace = true;
             Content.RootDirectory = "Content";
 
@@ -213,7 +212,6 @@ namespace Motoblast
         private void graphics_PreparingDeviceSettings(object sender, PreparingDeviceSettingsEventArgs e)
         {
             PresentationParameters pp = e.GraphicsDeviceInformation.PresentationParameters;
-            pp.MultiSampleCount = Math.Min(pp.MultiSampleCount, 4); // MonoGame asks for 32 samples before the device exists
         }
 
 

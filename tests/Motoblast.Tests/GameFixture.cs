@@ -30,7 +30,7 @@ namespace Motoblast.Tests
         {
             StorageDevice.RootDirectory = Path.Combine(Path.GetTempPath(), "motoblast-tests-" + Guid.NewGuid().ToString("N"));
             Game = new Moto();
-            Game.graphics.PreferMultiSampling = false; // llvmpipe crashes in some multisampled draws; tests draw without
+            Game.graphics.PreferMultiSampling = false;
             Pad = new VirtualGamePad(Game);
             Game.Components.Add(Pad);
             Pad.ReadKeyboard = () => new KeyboardState();

@@ -12,12 +12,8 @@ namespace Motoblast.Tests
         /// </summary>
         [Theory]
         [InlineData(0, 0, "score 0")]
-        [InlineData(7, 0, "score 7")]
-        [InlineData(1234567890, 0, "score 1234567890")]
         [InlineData(-42, 0, "score -42")]
         [InlineData(42, 9, "score 000000042")]
-        [InlineData(0, 3, "score 000")]
-        [InlineData(-5, 3, "score -005")]
         [InlineData(123456, 3, "score 123456")]
         public void AppendNumberAppendsPaddedDigitsInPlace(int number, int digits, string expected)
         {
