@@ -129,7 +129,7 @@ namespace Motoblast
 
         float playerFullHealth = Params.PLAYER_FULL_HEALTH;
         float nitroFullAmount = 5000.0f;
-        float nitroRefillRate = 15.0f;
+        float nitroRefillRate = 900.0f; // per second
         float comboFullAmount = Params.COMBO_FULL_AMOUNT;
 
         /// <summary>
@@ -799,7 +799,7 @@ namespace Motoblast
 
             #region Nitro
 
-            nitroAmount = Math.Min(nitroAmount + nitroRefillRate, nitroFullAmount);
+            nitroAmount = Math.Min(nitroAmount + nitroRefillRate * elapsed, nitroFullAmount);
             float throttle = input.GamePads[Moto.CurrentIndex].ThumbSticks.Left.Y;
 
             if (nitroAllowed && throttle > 0.4)
@@ -1316,8 +1316,6 @@ namespace Motoblast
             #region Score
             scoreString.Length = 0;
             Util.AppendNumber(scoreString, scoreDrawn, 9);
-            comboScoreString.Length = 0;
-            Util.AppendNumber(comboScoreString, comboScoreDrawn);
 
             motoGame.spriteBatch.Begin();
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Xml.Linq;
 using Microsoft.Xna.Framework;
@@ -154,7 +155,8 @@ namespace Motoblast
 
             //opening the file for level creation
             XDocument document = new XDocument();
-            document = XDocument.Load(TitleContainer.OpenStream(filename));
+            using Stream stream = TitleContainer.OpenStream(filename);
+            document = XDocument.Load(stream);
             XElement levelfile = document.Element("level");
 
             // Player start position and mission settings.
@@ -338,7 +340,7 @@ namespace Motoblast
         {
             foreach (Asset a in assets)
             {
-                for (int i = 0; i < terrainHull.Count; i+=1)
+                for (int i = 0; i < terrainHull.Count - 1; i+=1)
                 {
                     if (terrainHull[i].X < (float)a.position.X)
                     {

@@ -313,7 +313,7 @@ namespace Motoblast
             IAsyncResult result = device.BeginOpenContainer("Storage", null, null);
             result.AsyncWaitHandle.WaitOne();
 
-            StorageContainer container = device.EndOpenContainer(result);
+            using StorageContainer container = device.EndOpenContainer(result);
             result.AsyncWaitHandle.Close();
 
 
@@ -322,7 +322,7 @@ namespace Motoblast
             if (container.FileExists(filename))
                 container.DeleteFile(filename);
 
-            Stream stream = container.CreateFile(filename);
+            using Stream stream = container.CreateFile(filename);
 
             XmlSerializer serializer = new XmlSerializer(typeof(SaveGameData));
 
@@ -348,7 +348,7 @@ namespace Motoblast
             IAsyncResult result = device.BeginOpenContainer("Storage", null, null);
             result.AsyncWaitHandle.WaitOne();
 
-            StorageContainer container = device.EndOpenContainer(result);
+            using StorageContainer container = device.EndOpenContainer(result);
             result.AsyncWaitHandle.Close();
 
             string filename = "savegame.sav";
@@ -360,11 +360,20 @@ namespace Motoblast
                 return;
             }
 
-            Stream stream = container.OpenFile(filename, FileMode.Open);
+            using Stream stream = container.OpenFile(filename, FileMode.Open);
 
             XmlSerializer serializer = new XmlSerializer(typeof(SaveGameData));
 
-            SaveGameData data = (SaveGameData)serializer.Deserialize(stream);
+            SaveGameData data;
+            try
+            {
+                data = (SaveGameData)serializer.Deserialize(stream);
+            }
+            catch (InvalidOperationException)
+            {
+                currentCampaignMission = campaignNotStarted; // a corrupt save counts as none
+                return;
+            }
 
             soundEffectsVolume = data.soundEffectsVolume;
             gameMusicVolume = data.gameMusicVolume;

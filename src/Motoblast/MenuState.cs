@@ -294,7 +294,7 @@ namespace Motoblast {
 				// keep only the first two lines
 				if (explanations[i].Split(new string[] { "\n" }, StringSplitOptions.None).Length > 2) {
 					string[] res = explanations[i].Split(new string[] { "\n" }, StringSplitOptions.RemoveEmptyEntries);
-					explanations[i] = res[0] + "\n" + res[1].Substring(0, res[1].Length - 3) + "...";
+					explanations[i] = res[0] + "\n" + res[1].Substring(0, Math.Max(0, res[1].Length - 3)) + "...";
 				}
 			}
 

@@ -46,6 +46,16 @@ namespace Motoblast.Tests
             }
             for (int mission = 1; mission <= 20; mission++)
                 Assert.Contains(mission * 100, dialogIds);
+
+            // a take that wraps to many lines plays through
+            DialogElement longTalk = new DialogElement { DialogID = 101 };
+            longTalk.takes.Add(new Take { character = CharacterType.Julie, text = string.Join(" ", Enumerable.Repeat("Julie rides on.", 100)), time = 1000 });
+            game.ToMainMenu();
+            dialogState.StartDialog(101);
+            game.Manager.PushState(dialogState.Value);
+            GameFixture.Field<List<DialogElement>>(dialogState, "dialogs").Insert(0, longTalk);
+            Assert.True(game.RunUntil(() => game.State == game.Game.StartMenuState.Value, 1000));
+            typeof(DialogState).GetMethod("LoadContent", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(dialogState, null);
         }
     }
 }

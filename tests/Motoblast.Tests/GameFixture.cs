@@ -97,15 +97,16 @@ namespace Motoblast.Tests
             return condition();
         }
 
-        /// <summary>Puts a tank just ahead of the bike in the running level and shoots at it until one enemy is destroyed.</summary>
+        /// <summary>Puts a tank just ahead of the bike in the running level and shoots at it until one more enemy is destroyed.</summary>
         public void ShootATank()
         {
             PlayingState playing = (PlayingState)Game.PlayingState;
             Driver driver = (Driver)Game.Services.GetService(typeof(IDriver));
             Vector3 bike = driver.getBikePosition();
             Assert.True(Game.Components.OfType<EnemyManager>().Single().AddEnemy(EnemyType.Tank, new Vector2(bike.X + 120, bike.Y)));
+            int destroyed = Field<int>(playing, "enemiesDestroyed");
             Pad.ReadKeyboard = () => new KeyboardState(Keys.L);
-            RunUntil(() => Field<int>(playing, "enemiesDestroyed") > 0, 180);
+            RunUntil(() => Field<int>(playing, "enemiesDestroyed") > destroyed, 180);
             Pad.ReadKeyboard = () => new KeyboardState();
         }
 

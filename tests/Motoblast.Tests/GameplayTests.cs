@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
@@ -100,6 +101,20 @@ namespace Motoblast.Tests
             StartMission();
             game.ShootATank();
             Assert.Equal(1, GameFixture.Field<int>(Playing, "enemiesDestroyed"));
+
+            // a kill in mid-air shows the running combo
+            Driver.setBikePosition(Driver.getBikePosition() + new Vector3(0, 1000, 0));
+            game.ShootATank();
+            Assert.Equal(2, GameFixture.Field<int>(Playing, "enemiesDestroyed"));
+            game.Frames(1);
+            Assert.Equal("100 x 1", GameFixture.Field<StringBuilder>(Playing, "comboScoreString").ToString());
+
+            // a shot that meets nothing flies on along its aim
+            BulletManager bullets = game.Game.Components.OfType<BulletManager>().Single();
+            Vector3 origin = Driver.getBikePosition() + new Vector3(0, 100, 0), aim = Vector3.Up;
+            Assert.True(bullets.AddPlayerBullet(ref origin, ref aim, 1f, Vector3.Zero));
+            game.Frames(10);
+            Assert.Contains(GameFixture.Field<List<Bullet>>(bullets, "Bullets"), b => b.Type == BulletType.PlayerBullet && b.State == BulletState.Active && b.Position.Y > origin.Y + 5);
         }
 
         [Fact]

@@ -1,3 +1,4 @@
+using System.Reflection;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
@@ -29,6 +30,14 @@ namespace Motoblast.Tests
             Assert.True(game.RunUntil(() => game.State == game.Game.StartGameScreenState.Value, 400));
             game.Press(Keys.Tab);
             Assert.True(game.RunUntil(() => game.State == game.Game.StartMenuState.Value, 30));
+
+            // an explanation past two lines is cut after the second, however short that is
+            string[] explanations = GameFixture.Field<string[]>(game.Game.StartMenuState, "explanations");
+            string kept = explanations[0];
+            explanations[0] = "Ride on\nto\nthe end";
+            typeof(MenuState).GetMethod("LoadContent", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(game.Game.StartMenuState, null);
+            Assert.Equal("Ride on\n...", explanations[0]);
+            explanations[0] = kept;
         }
 
         [Fact]

@@ -1,4 +1,5 @@
 using System.IO;
+using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Storage;
@@ -81,6 +82,9 @@ namespace Motoblast.Tests
             game.Press(Keys.Space);
             Assert.True(game.Manager.ContainsState(game.Game.CampaignState.Value));
             Assert.True(game.PressUntil(() => game.State == game.Game.PlayingState.Value, 60, Keys.E, Keys.Space));
+            BriefingState briefing = (BriefingState)game.Game.BriefingState;
+            Rectangle map = GameFixture.Field<Rectangle>(briefing, "midPicPosition");
+            Assert.Equal(new Vector2(map.X + map.Width * 0.55f, map.Y + map.Height * 0.38f), GameFixture.Field<Vector2>(briefing, "secondCoord")); // mission 1's place
             game.Frames(60);
 
             int score = ScoreAndWin();

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Xml.Linq;
 using Microsoft.Xna.Framework;
@@ -275,7 +276,7 @@ namespace Motoblast
 
             // Break the text into lines 
             // Initialize the array
-            newLineIndices = new int[10];
+            newLineIndices = new int[dialogText.Split('\n').Length];
             for (int i = 0; i < newLineIndices.Length; i++)
             {
                 newLineIndices[i] = int.MaxValue;
@@ -360,7 +361,8 @@ namespace Motoblast
         private void LoadDialogs(string filename, XDocument document)
         {
             dialogs.Clear();
-            document = XDocument.Load(TitleContainer.OpenStream(filename));
+            using Stream stream = TitleContainer.OpenStream(filename);
+            document = XDocument.Load(stream);
             XElement dialogFile = document.Element("dialogfile");
 
             foreach (XElement dialog in dialogFile.Descendants("dialog"))

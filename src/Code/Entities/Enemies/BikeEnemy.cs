@@ -251,7 +251,7 @@ namespace Motoblast
             oldPosition = new Vector3(body.Position, 0);
             oldRotation = body.Rotation;
 
-            Velocity = Position - oldPosition;
+            Velocity = oldPosition - Position;
             Position = newPosition;
 
             Rotation = Matrix.CreateRotationZ(realRotation);

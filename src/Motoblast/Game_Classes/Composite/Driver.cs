@@ -543,11 +543,11 @@ namespace Motoblast
                 {
                     if (diff > 0)
                     {
-                        diff = (float)(2 * Math.PI - diff);
+                        diff = (float)(diff - 2 * Math.PI);
                     }
                     else
                     {
-                        diff = (float)(-2 * Math.PI - diff);
+                        diff = (float)(diff + 2 * Math.PI);
                     }
                 }
                 flipRotation += diff;
@@ -800,6 +800,8 @@ namespace Motoblast
             bike.Bike_b.ResetDynamics();
             bike.Bike_b.LinearVelocity = Vector2.Zero;
             bike.Bike_b.AngularVelocity = 0.0f;
+            wheelBack.ResetDynamics();
+            wheelFront.ResetDynamics();
         }//ende reset
 
         public Vector3 getBikePosition()

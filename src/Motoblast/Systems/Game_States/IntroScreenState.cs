@@ -67,6 +67,7 @@ namespace Motoblast
         protected override void StateChanged(object sender, EventArgs e)
         {
             timeDisplay = 4.1f;
+            blendingColor.A = 0;
             base.StateChanged(sender, e);
         }
     } 

@@ -68,6 +68,8 @@ namespace Motoblast
         {
             time2live -= TimeSpan.FromMilliseconds(elapsed);
             if (time2live < TimeSpan.Zero) state = BulletState.SelfDestroy;
+            Position += Direction * speed * elapsed;
+            body.Position = new Vector2(Position.X, Position.Y);
 
             World = Matrix.CreateScale(radius / 3.0f) * 
                 Matrix.CreateTranslation(Position);
