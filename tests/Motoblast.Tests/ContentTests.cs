@@ -53,9 +53,10 @@ namespace Motoblast.Tests
             game.ToMainMenu();
             dialogState.StartDialog(101);
             game.Manager.PushState(dialogState.Value);
-            GameFixture.Field<List<DialogElement>>(dialogState, "dialogs").Insert(0, longTalk);
+            List<DialogElement> dialogs = GameFixture.Field<List<DialogElement>>(dialogState, "dialogs");
+            dialogs.Insert(0, longTalk);
             Assert.True(game.RunUntil(() => game.State == game.Game.StartMenuState.Value, 1000));
-            typeof(DialogState).GetMethod("LoadContent", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(dialogState, null);
+            dialogs.Remove(longTalk);
         }
     }
 }
