@@ -328,8 +328,8 @@ namespace Motoblast
 			}
 			rightPicture = gearUpTex;
 
-			firstCoord = missionCoords[ mission * 2];
-			secondCoord = missionCoords[ mission * 2 + 1];
+			firstCoord = missionCoords[ (mission - 1) * 2];
+			secondCoord = missionCoords[ (mission - 1) * 2 + 1];
 			firstCoord = new Vector2( leftPicPosition.X + leftPicPosition.Width * firstCoord.X,
 				leftPicPosition.Y + leftPicPosition.Height * firstCoord.Y);
 			secondCoord = new Vector2( midPicPosition.X + midPicPosition.Width * secondCoord.X,

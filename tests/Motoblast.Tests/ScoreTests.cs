@@ -84,7 +84,7 @@ namespace Motoblast.Tests
             Assert.True(game.PressUntil(() => game.State == game.Game.PlayingState.Value, 60, Keys.E, Keys.Space));
             BriefingState briefing = (BriefingState)game.Game.BriefingState;
             Rectangle map = GameFixture.Field<Rectangle>(briefing, "midPicPosition");
-            Assert.Equal(new Vector2(map.X + map.Width * 0.55f, map.Y + map.Height * 0.38f), GameFixture.Field<Vector2>(briefing, "secondCoord")); // mission 1's place
+            Assert.Equal(new Vector2(map.X + map.Width * 0.45f, map.Y + map.Height * 0.32f), GameFixture.Field<Vector2>(briefing, "secondCoord")); // mission 1's place
             game.Frames(60);
 
             int score = ScoreAndWin();
