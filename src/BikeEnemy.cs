@@ -141,13 +141,13 @@ namespace Motoblast
 
         private bool OnCollision(Fixture geom1, Fixture geom2, Contact contact)
         {
-            if (geom2.UserData.type == ObjectType.LaserObject)
+            if (geom2.UserData.type == ObjectType.PlayerBullet)
             {
                 Health -= geom2.UserData.userData;
                 this.killedByPlayer = true;
                 this.hitByPlayer = Params.SHOW_HIT_FRAMES;
             }
-            else if (geom2.UserData.type == ObjectType.MachineGunObject)
+            else if (geom2.UserData.type == ObjectType.Damage)
                 return false;
 
             return true;

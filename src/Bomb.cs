@@ -38,7 +38,7 @@ namespace Motoblast
             damage = 1f;
 
             radius = Params.BOMB_SCALE;
-            body.FixtureList[0].UserData = new PhysicsTag(ObjectType.PROJECTILE);
+            body.FixtureList[0].UserData = new PhysicsTag(ObjectType.Damage);
             body.FixtureList[0].OnCollision += OnCollision;
             scaleMatrix = Matrix.CreateScale(radius);
             body.CollisionCategories = Params.CC_BOMB;

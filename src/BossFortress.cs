@@ -130,7 +130,7 @@ namespace Motoblast {
 		}
 
 		private bool OnCollision(Fixture geom1, Fixture geom2, FarseerPhysics.Dynamics.Contacts.Contact contact) {
-			if (geom2.UserData.type == ObjectType.Bullet) {
+			if (geom2.UserData.type == ObjectType.PlayerBullet) {
 				// subfixture = 0 - main part
 				if (geom1.UserData.userData == 0) {
 					Health -= geom2.UserData.userData;

@@ -36,11 +36,11 @@ namespace Motoblast
 
         private bool OnCollision(Fixture geom1, Fixture geom2, Contact contact)
         {
-            if (geom2.UserData.type == ObjectType.Bullet)
+            if (geom2.UserData.type == ObjectType.PlayerBullet)
             {
                 base.Health -= geom2.UserData.userData;
             }
-            else if (geom2.UserData.type == ObjectType.Bomb)
+            else if (geom2.UserData.type == ObjectType.PlayerBullet)
             {
                 base.Health -= geom2.UserData.userData;
                 base.killedByPlayer = true;

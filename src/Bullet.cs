@@ -102,7 +102,7 @@ namespace Motoblast
                     }
                     else
                     {
-                        body.FixtureList[0].UserData.type = ObjectType.EnemyBullet;
+                        body.FixtureList[0].UserData.type = ObjectType.Damage;
                     }
                 }
                 playerOwned = value;
@@ -160,7 +160,7 @@ namespace Motoblast
             body.IgnoreGravity = true;
             body.Enabled = false;
             body.FixtureList[0].OnCollision += this.OnCollision;
-            body.FixtureList[0].UserData = new PhysicsTag(ObjectType.EnemyBullet);
+            body.FixtureList[0].UserData = new PhysicsTag(ObjectType.Damage);
 
         }
         private bool OnCollision(Fixture geom1, Fixture geom2, FarseerPhysics.Dynamics.Contacts.Contact contactList)

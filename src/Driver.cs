@@ -235,7 +235,7 @@ namespace Motoblast
                     }
                 }
                 // attach user data with Body
-                geom.UserData = new PhysicsTag(ObjectType.Undefined, 0.0f);
+                geom.UserData = new PhysicsTag(ObjectType.Player, 0.0f);
 
                 geom.OnCollision += new OnCollisionEventHandler(OnCollision);
                 geom.OnSeparation += new OnSeparationEventHandler(OnSeparation);
@@ -249,7 +249,7 @@ namespace Motoblast
             wheelBack.Tag = "bike";
             wheelBack.BodyType = BodyType.Dynamic;
             wheelBack.Position = relWheelBackPosition + bike.Bike_b.Position;     // Position of rear wheel
-            Fixture fix = wheelBack.CreateFixture(new CircleShape(2.5f, 0.1f), new PhysicsTag(ObjectType.Undefined, 1.0f));
+            Fixture fix = wheelBack.CreateFixture(new CircleShape(2.5f, 0.1f), new PhysicsTag(ObjectType.Player, 1.0f));
             fix.OnCollision += new OnCollisionEventHandler(OnCollision);
             fix.OnSeparation += new OnSeparationEventHandler(OnSeparation);
             fix.Friction = 0.2f;
@@ -258,7 +258,7 @@ namespace Motoblast
             wheelFront.Tag = "bike";
             wheelFront.BodyType = BodyType.Dynamic;
             wheelFront.Position = relWheelFrontPosition + bike.Bike_b.Position;   // Position of front wheel
-            fix = wheelFront.CreateFixture(new CircleShape(2.5f, 0.1f), new PhysicsTag(ObjectType.Undefined, 2.0f));
+            fix = wheelFront.CreateFixture(new CircleShape(2.5f, 0.1f), new PhysicsTag(ObjectType.Player, 2.0f));
             fix.OnCollision += new OnCollisionEventHandler(OnCollision);
             fix.OnSeparation += new OnSeparationEventHandler(OnSeparation);
             wheelFront.Friction = 0.0f;
@@ -421,13 +421,13 @@ namespace Motoblast
                 {
                     if (cL.Contact.FixtureA.Body == b && cL.Contact.FixtureA.UserData.userData == userData)
                     {
-                        if (cL.Contact.FixtureB.UserData.type != ObjectType.Undefined)
+                        if (cL.Contact.FixtureB.UserData.type != ObjectType.Player)
                         {
                             contactRearNormal = cL.Contact.Manifold.LocalNormal;
                             return true;
                         }
                     }
-                    else if (cL.Contact.FixtureA.UserData.type != ObjectType.Undefined && cL.Contact.FixtureB.UserData.userData == userData)
+                    else if (cL.Contact.FixtureA.UserData.type != ObjectType.Player && cL.Contact.FixtureB.UserData.userData == userData)
                     {
                         contactRearNormal = cL.Contact.Manifold.LocalNormal;
                         return true;

@@ -57,7 +57,7 @@ namespace Motoblast
             body.IgnoreGravity = true;
             body.Enabled = false;
             body.Tag = "helicopter";
-            body.FixtureList[0].UserData = new PhysicsTag(ObjectType.e_Enemy);
+            body.FixtureList[0].UserData = new PhysicsTag(ObjectType.Enemy);
             body.FixtureList[0].OnCollision += OnCollision;
 
             //otros parámetros
@@ -81,17 +81,17 @@ namespace Motoblast
         protected bool OnCollision(Fixture geom1, Fixture geom2, Contact contact)
         {
             //check type of object colliding with us
-            if (geom2.UserData.type == ObjectType.e_EnemyShot)
+            if (geom2.UserData.type == ObjectType.Damage)
             {
                 return false;
             }
-            else if (geom2.UserData.type == ObjectType.e_Player)
+            else if (geom2.UserData.type == ObjectType.PlayerBullet)
             {
                 this.Health -= geom2.UserData.userData;
                 this.killedByPlayer = true;
                 this.hitByPlayer = Params.SHOW_HIT_FRAMES;
             }
-            else if (geom2.UserData.type == ObjectType.e_Enemy)
+            else if (geom2.UserData.type == ObjectType.Enemy)
             {
                 return false;
             }

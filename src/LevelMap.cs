@@ -169,7 +169,7 @@ namespace Motoblast
             ground.CollidesWith = Params.CWITH_TERRAIN;
 
             foreach (Fixture f in ground.FixtureList)
-                f.UserData = new PhysicsTag(ObjectType.TERRIAN, 0);
+                f.UserData = new PhysicsTag(ObjectType.Terrain, 0);
 
         }
 

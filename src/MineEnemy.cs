@@ -36,7 +36,7 @@ namespace Motoblast
             body.IsBullet = true;
 
             body.FixtureList[0].OnCollision += new OnCollisionEventHandler(OnCollision);
-            body.FixtureList[0].UserData = new PhysicsTag(ObjectType.MachineGunObject, Params.MINE_DAMAGE);
+            body.FixtureList[0].UserData = new PhysicsTag(ObjectType.Damage, Params.MINE_DAMAGE);
 
             body.CollisionCategories = Params.CC_GROUND_ENEMY;
             body.CollidesWith = Params.CWITH_GROUND_ENEMY;
@@ -44,18 +44,18 @@ namespace Motoblast
 
         private bool OnCollision(Fixture geom1, Fixture geom2, Contact contact)
         {
-            if (geom2.UserData.type == ObjectType.CarObject || geom2.UserData.type == ObjectType.BikeObject
-                || geom2.UserData.type == ObjectType.MachineGunObject)
+            if (geom2.UserData.type == ObjectType.Player
+                || geom2.UserData.type == ObjectType.Damage)
             {
                 Health = 0;
             }
-            else if (geom2.UserData.type == ObjectType.LaserObject)
+            else if (geom2.UserData.type == ObjectType.PlayerBullet)
             {
                 Health = 0;
                 this.killedByPlayer = true;
                 this.hitByPlayer = Params.SHOW_HIT_FRAMES;
             }
-             else if (geom2.UserData.type == ObjectType.MapObjects)
+             else if (geom2.UserData.type == ObjectType.Terrain)
             {
                 return true;
             }

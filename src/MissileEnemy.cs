@@ -37,7 +37,7 @@ namespace Motoblast
             body.Tag = "missile";
             body.BodyType = BodyType.Dynamic;
             body.FixtureList[0].UserData = new PhysicsTag(
-                ObjectType.EnemyMissile, Params.MISSILE_DAMAGE);
+                ObjectType.Damage, Params.MISSILE_DAMAGE);
             body.FixtureList[0].OnCollision += OnCollision;
             Speed = Params.MISSILE_SPEED;
             // So that the missile doesnt hit itself
@@ -47,7 +47,7 @@ namespace Motoblast
 
         bool OnCollision(Fixture geom1, Fixture geom2, FarseerPhysics.Dynamics.Contacts.Contact contact)
         {
-            if (geom2.UserData.type == ObjectType.PlayerProjectile)
+            if (geom2.UserData.type == ObjectType.PlayerBullet)
             {
                 Health -= geom2.UserData.userData;
                 killedByPlayer = true;
@@ -58,7 +58,7 @@ namespace Motoblast
             {
                 return false;
             }
-            if (geom2.UserData.type == ObjectType.EnemyMissile)
+            if (geom2.UserData.type == ObjectType.Damage)
             {
                 return false;
             }

@@ -604,14 +604,14 @@ namespace Motoblast
             FarseerPhysics.Dynamics.Contacts.Contact contact)
         {
             
-            if (geom2.UserData.type == FarseerPhysics.ObjectType.MotorcycleBullet)
+            if (geom2.UserData.type == FarseerPhysics.ObjectType.PlayerBullet)
             {
                 Health -= geom2.UserData.userData;
 
                 killedByPlayer = true;
                 hitByPlayer = Params.SHOW_HIT_FRAMES;
             }
-            else if (geom2.UserData.type == FarseerPhysics.ObjectType.MotorcycleWheel)
+            else if (geom2.UserData.type == FarseerPhysics.ObjectType.Player)
             {
                 if (contactCounter > 0)
                     contactCounter--;

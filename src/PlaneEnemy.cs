@@ -54,7 +54,7 @@ namespace Motoblast
 
         private bool OnCollision(Fixture geom1, Fixture geom2, Contact contact)
         {
-            if (geom2.UserData.type == ObjectType.Bullet)
+            if (geom2.UserData.type == ObjectType.PlayerBullet)
             {
                 Health -= geom2.UserData.userData;
                 killedByPlayer = true;

@@ -44,7 +44,7 @@ namespace Motoblast
             body.IgnoreGravity = true;
             body.Enabled = false;
             body.FixtureList[0].OnCollision += OnCollision;
-            body.FixtureList[0].UserData = new PhysicsTag(ObjectType.BULLET);
+            body.FixtureList[0].UserData = new PhysicsTag(ObjectType.PlayerBullet);
 
             //No collision between projectiles and powerups etc.
             body.CollisionCategories = Params.CC_PLAYER_BULLET;
@@ -53,7 +53,7 @@ namespace Motoblast
 
         private bool OnCollision(Fixture geom1, Fixture geom2, Contact contactList)
         {
-            if (geom2.UserData.type == ObjectType.PLAYERSHIP)
+            if (geom2.UserData.type == ObjectType.Player)
                 return false;       //no collision with the player
 
             state = BulletState.Hit;     //removal

@@ -1269,8 +1269,7 @@ namespace Motoblast
         public float RayCastCallback(FarseerPhysics.Dynamics.Fixture fixture, Vector2 point, Vector2 normal, float fraction)
         {
             if (fixture.UserData.type == FarseerPhysics.ObjectType.Collectable ||
-                fixture.UserData.type == FarseerPhysics.ObjectType.Rider ||
-                fixture.UserData.type == FarseerPhysics.ObjectType.Wheel
+                fixture.UserData.type == FarseerPhysics.ObjectType.Player
                 )
                 return -1.0f;
 

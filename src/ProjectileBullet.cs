@@ -44,7 +44,7 @@ namespace Motoblast
             body.Enabled = false;
             body.FixtureList[0].OnCollision += OnCollision;
             damage = 3.0f;      //small damage
-            body.FixtureList[0].UserData = new PhysicsTag(ObjectType.PROJECTILE);
+            body.FixtureList[0].UserData = new PhysicsTag(ObjectType.Damage);
             
             //No collision between projectiles and powerups etc.
             body.CollisionCategories = Params.CC_PROJECTILE;
@@ -53,7 +53,7 @@ namespace Motoblast
 
         private bool OnCollision(Fixture geom1, Fixture geom2, Contact contactList)
         {
-            if (geom2.UserData.type == ObjectType.LASER)
+            if (geom2.UserData.type == ObjectType.PlayerBullet)
                 return false;       //no collision with other lasers
 
             state = BulletState.Hit;     //removal

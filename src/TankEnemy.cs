@@ -97,7 +97,7 @@ namespace Motoblast
 
         bool OnCollision(Fixture geom1, Fixture geom2, FarseerPhysics.Dynamics.Contacts.Contact contact)
         {
-            if (geom2.UserData.type == ObjectType.Bullet)
+            if (geom2.UserData.type == ObjectType.PlayerBullet)
             {
                 this.Health -= geom2.UserData.userData;
                 this.killedByPlayer = true;

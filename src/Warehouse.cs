@@ -55,13 +55,13 @@ namespace Motoblast
 
         bool OnCollision(Fixture geom1, Fixture geom2, FarseerPhysics.Dynamics.Contacts.Contact contact)
         {
-            if (geom2.UserData.type == ObjectType.Bullet)
+            if (geom2.UserData.type == ObjectType.PlayerBullet)
             {
                 Health -= geom2.UserData.userData; // Hat Wert der Bullet, je nach Level unterschiedlich
                 killedByPlayer = true;
                 hitByPlayer = Params.SHOW_HIT_FRAMES;
             }
-            else if (geom2.UserData.type == ObjectType.EnemyBullet && contactCounter > 0)
+            else if (geom2.UserData.type == ObjectType.Damage && contactCounter > 0)
             {
                 contactCounter--;
             }

@@ -27,7 +27,7 @@ namespace Motoblast.Tests
         {
             Vertices v = new Vertices { new Vector2(-500, -100), new Vector2(500, -100), new Vector2(500, 500 * slope), new Vector2(-500, -500 * slope) };
             Body ground = new Body(world);
-            FixtureFactory.AttachPolygon(v, 0.1f, ground).UserData = new PhysicsTag(ObjectType.TERRIAN, 0);
+            FixtureFactory.AttachPolygon(v, 0.1f, ground).UserData = new PhysicsTag(ObjectType.Terrain, 0);
             ground.Friction = 0.9f;
             ground.CollisionCategories = Category.Cat3;
             return ground;
@@ -82,7 +82,7 @@ namespace Motoblast.Tests
             for (int i = 0; i < 2; i++)
             {
                 wheels[i] = new Body(world) { BodyType = BodyType.Dynamic, Position = chassis.Position + offsets[i] };
-                wheels[i].CreateFixture(new CircleShape(2.5f, 0.1f), new PhysicsTag(ObjectType.Undefined, i + 1));
+                wheels[i].CreateFixture(new CircleShape(2.5f, 0.1f), new PhysicsTag(ObjectType.Player, i + 1));
                 LineJoint spring = new LineJoint(chassis, wheels[i], wheels[i].Position, new Vector2(0, -1.2f)) { Frequency = 5 + 3.5f * i, DampingRatio = 2 };
                 world.AddJoint(spring);
             }
@@ -127,7 +127,7 @@ namespace Motoblast.Tests
         public void CallbacksOnBothFixturesAndFalseMeansNoResponse()
         {
             Body ground = Ground();
-            Body mine = Box(0, 10, ObjectType.MachineGunObject);
+            Body mine = Box(0, 10, ObjectType.Damage);
             List<string> calls = new List<string>();
             mine.FixtureList[0].OnCollision += (a, b, c) => { calls.Add(a.Body == mine && b.Body == ground ? "mine" : "?"); return false; };
             ground.FixtureList[0].OnCollision += (a, b, c) => { calls.Add(a.Body == ground && b.Body == mine ? "ground" : "?"); return true; };
