@@ -45,7 +45,7 @@ namespace Motoblast
             body.CollidesWith = Params.CWITH_BOMB;
         }
 
-        private bool OnCollision(Fixture geom1, Fixture geom2, Contact contactList)
+        private bool OnCollision(Fixture geom1, Fixture geom2, Contact contact)
         {
             //bombs collide with anything, as the detonation might also have an impact on
             //the player's ship.

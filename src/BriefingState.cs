@@ -240,9 +240,9 @@ namespace Motoblast
 						(int)Math.Ceiling((animTime - animTimeLeft) / animTime * missionGoalText.Length));
 
 
-                    string[] arrayS = missionGoalDrawString.Split(new string[] { "\n" }, StringSplitOptions.RemoveEmptyEntries);
-				    if (arrayS.Length > 3)
-				        missionGoalDrawString = arrayS[0] + "\n" + arrayS[arrayS.Length - 2] + "\n" + arrayS[arrayS.Length - 1];
+                    string[] lines = missionGoalDrawString.Split(new string[] { "\n" }, StringSplitOptions.RemoveEmptyEntries);
+				    if (lines.Length > 3)
+				        missionGoalDrawString = lines[0] + "\n" + lines[lines.Length - 2] + "\n" + lines[lines.Length - 1];
 				}
 				break;
 			}

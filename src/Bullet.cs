@@ -163,7 +163,7 @@ namespace Motoblast
             body.FixtureList[0].UserData = new PhysicsTag(ObjectType.Damage);
 
         }
-        private bool OnCollision(Fixture geom1, Fixture geom2, FarseerPhysics.Dynamics.Contacts.Contact contactList)
+        private bool OnCollision(Fixture geom1, Fixture geom2, FarseerPhysics.Dynamics.Contacts.Contact contact)
         {
             this.state = BulletState.Hit;
             return true;
@@ -175,13 +175,13 @@ namespace Motoblast
             {
                 state = BulletState.SelfDestroy;
             }
-            float difference = Driver.timeAccumulator;
-            int differenceInt = (int)Math.Ceiling((elapsed - difference) / 10.0f) + 1;
+            float timeAccumulator = Driver.timeAccumulator;
+            int n = (int)Math.Ceiling((elapsed - timeAccumulator) / 10.0f) + 1;
 
-            float prevFrac = ((differenceInt - 1) * 10 + difference) / (differenceInt * 10);
-            Vector3 prevPos = prevFrac * new Vector3(body.Position, 0f) + (1 - prevFrac) * Position;
+            float alpha = ((n - 1) * 10 + timeAccumulator) / (n * 10);
+            Vector3 drawingPosition = alpha * new Vector3(body.Position, 0f) + (1 - alpha) * Position;
             Position = new Vector3(body.Position.X, body.Position.Y, 0);
-            World =  Matrix.CreateScale(radius)*Matrix.CreateTranslation(prevPos);
+            World =  Matrix.CreateScale(radius)*Matrix.CreateTranslation(drawingPosition);
         }
 
     }

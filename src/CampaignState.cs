@@ -48,7 +48,7 @@ namespace Motoblast
         }
         #endregion
 
-        SceneState campaignState;
+        SceneState sceneState;
         DifficultySetting difficulty;
         float difficultyFactor,comboFactor,playerDamage,enemyDamageFactor,checkpointTimeFactor;
 
@@ -73,7 +73,7 @@ namespace Motoblast
         #region Update
         public override void Update(GameTime gameTime)
         {
-            switch (campaignState)
+            switch (sceneState)
             {
                 #region Briefing
                 case SceneState.Briefing:
@@ -96,7 +96,7 @@ namespace Motoblast
                 #region Playing
                 case SceneState.Playing:
                     StartGame();
-                    campaignState = SceneState.PlayingEnded;
+                    sceneState = SceneState.PlayingEnded;
                     break;
                 #endregion
 
@@ -187,11 +187,11 @@ namespace Motoblast
                 }
                 // get new mission index
                 currentMission = scenePlan[currentScenePlanIndex].missionIndex;
-                campaignState = scenePlan[currentScenePlanIndex].sceneStates[currentSceneStateIndex];
+                sceneState = scenePlan[currentScenePlanIndex].sceneStates[currentSceneStateIndex];
                 return;
             }
             // there was no change of the mission, but only in the mission state
-            campaignState = scenePlan[currentScenePlanIndex].sceneStates[currentSceneStateIndex];
+            sceneState = scenePlan[currentScenePlanIndex].sceneStates[currentSceneStateIndex];
         }
 
         /// <summary>
@@ -226,7 +226,7 @@ namespace Motoblast
         {
             currentMission = mission;
             SetScenePlanSettings(mission);
-            campaignState =  scenePlan[currentScenePlanIndex].sceneStates[currentSceneStateIndex];
+            sceneState =  scenePlan[currentScenePlanIndex].sceneStates[currentSceneStateIndex];
 
             //Set the difficulty setting and its parameters
             this.difficulty = difficulty;

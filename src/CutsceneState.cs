@@ -20,7 +20,7 @@ namespace Motoblast
         private Texture2D borderTexture;
         private Texture2D backgroundTexture;
         private Texture2D blendingTexture;
-        private SpriteFont comicFont;
+        private SpriteFont adventureFont;
         private int currentMission;
         private Rectangle bgRectangle;
         private Rectangle bgUpperSourceRectangle;
@@ -71,7 +71,7 @@ namespace Motoblast
 
             if (currentMission == 0 && Guide.IsTrialMode)
             {
-                OurGame.spriteBatch.DrawString(comicFont, trialText,
+                OurGame.spriteBatch.DrawString(adventureFont, trialText,
                     lowerBgPos + new Vector2(500, 200), Color.Blue, 0.0f,
                     Vector2.Zero, 0.6f, SpriteEffects.None, 0.0f);
             }
@@ -149,7 +149,7 @@ namespace Motoblast
 
         protected override void LoadContent()
         {
-            comicFont = Content.Load<SpriteFont>(@"Fonts\Adventure");
+            adventureFont = Content.Load<SpriteFont>(@"Fonts\Adventure");
             backgroundTexture = Content.Load<Texture2D>(@"Textures\CutsceneScreen");
 
             bgUpperSourceRectangle = new Rectangle(0, 0, 1280, 360);

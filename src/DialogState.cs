@@ -76,7 +76,7 @@ namespace Motoblast
         int dialogID;
         AudioManager audioManager;
         List<DialogElement> dialogs;
-        DialogElement de;
+        DialogElement currentDialog;
         double timer;
         bool wasPaused;
         int currentTake;
@@ -150,12 +150,12 @@ namespace Motoblast
                     {
                         if (element.DialogID == dialogID)
                         {
-                            this.de = element;
+                            this.currentDialog = element;
                             break;
                         }
                     }
 
-                    audioManager.Play(de.DialogID.ToString());
+                    audioManager.Play(currentDialog.DialogID.ToString());
 
                     state = State.Play;
                     timer = 0;
@@ -173,7 +173,7 @@ namespace Motoblast
 
                     // Default value, no image.
                     currentCharacter = null;
-                    SetTakeTextAndImage(de.takes[currentTake]);
+                    SetTakeTextAndImage(currentDialog.takes[currentTake]);
 
                     break;
                 case State.Play:
@@ -194,16 +194,16 @@ namespace Motoblast
                     }
                     wasPaused = false;
 
-                    if (timer > de.takes[currentTake].time)
+                    if (timer > currentDialog.takes[currentTake].time)
                     {
                         currentTake++;
-                        if (currentTake >= de.takes.Count)
+                        if (currentTake >= currentDialog.takes.Count)
                         {
                             state = State.End;
                         }
                         else
                         {
-                            SetTakeTextAndImage(de.takes[currentTake]);
+                            SetTakeTextAndImage(currentDialog.takes[currentTake]);
                         }
                     }
                     else
@@ -230,11 +230,11 @@ namespace Motoblast
             double lastImageEndTime = 0;
             if (currentTake > 0)
             {
-                lastImageEndTime = de.takes[currentTake - 1].time;
+                lastImageEndTime = currentDialog.takes[currentTake - 1].time;
             }
 
             // The time we expect the last sentence to take at the most to be fully displayed:
-            double expectedPerSentenceTime = de.takes[currentTake].time - 300f;
+            double expectedPerSentenceTime = currentDialog.takes[currentTake].time - 300f;
 
             // The percentage value how long this sentence has been displayed for yet:
             // The timer Math.Max(...1) to clamp the timer to 1 so we won't divide by 0.
@@ -391,17 +391,17 @@ namespace Motoblast
         /// <param name="e"></param>
         protected override void StateChanged(object sender, EventArgs e)
         {
-            if (GameManager.State == OurGame.PauseMenuState && de != null)
+            if (GameManager.State == OurGame.PauseMenuState && currentDialog != null)
             {
-                audioManager.Pause(de.DialogID.ToString());
+                audioManager.Pause(currentDialog.DialogID.ToString());
                 wasPaused = true;
                 Enabled = false;
             }
             else if (GameManager.State == Value)
             {
-                if (de != null && audioManager.IsPaused(de.DialogID.ToString()))
+                if (currentDialog != null && audioManager.IsPaused(currentDialog.DialogID.ToString()))
                 {
-                    audioManager.Resume(de.DialogID.ToString());
+                    audioManager.Resume(currentDialog.DialogID.ToString());
                     // Discard the time spent in the pause menu.
                     stopwatch.Reset();
                     stopwatch.Start();
@@ -415,9 +415,9 @@ namespace Motoblast
             audioManager.SetVolume("Music", Moto.gameMusicVolume * 0.01f);
             audioManager.SetVolume("MenuMusic", Moto.menuMusicVolume * 0.01f);
             audioManager.SetVolume("Default", Moto.soundEffectsVolume * 0.01f);
-            if (de != null)
+            if (currentDialog != null)
             {
-                audioManager.Stop(de.DialogID.ToString());
+                audioManager.Stop(currentDialog.DialogID.ToString());
             }
             currentCharacter = null;
             dialogText = "";

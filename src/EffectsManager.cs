@@ -33,7 +33,7 @@ namespace Motoblast
 
         private Model scrapl_m, scrapm_m, scraps_m, muzzle_m;
         private Texture2D muzzle_t;
-        private SpriteFont adventureFont;
+        private SpriteFont comicFont;
         Moto motoGame;
         private BasicEffect scrapEffect, muzzleEffect, textEffect;
         public Matrix View, Projection;
@@ -96,7 +96,7 @@ namespace Motoblast
             scraps_m = Game.Content.Load<Model>("Models\\scrap1small");
             muzzle_m = Game.Content.Load<Model>("Models\\muzzle");
             muzzle_t = Game.Content.Load<Texture2D>("Textures\\muzzleFlash");
-            adventureFont = Game.Content.Load<SpriteFont>("Fonts\\Comic");
+            comicFont = Game.Content.Load<SpriteFont>("Fonts\\Comic");
 
             scrapEffect = new BasicEffect(GraphicsDevice);
             scrapEffect.LightingEnabled = true;
@@ -212,11 +212,11 @@ namespace Motoblast
 
             model = muzzle_m;
 
-            foreach (MuzzleFlash scr in MuzzleFlashes)
+            foreach (MuzzleFlash flash in MuzzleFlashes)
             {
-                if (scr.state != MuzzleState.Off)
+                if (flash.state != MuzzleState.Off)
                 {
-                    muzzleEffect.World = scr.World;
+                    muzzleEffect.World = flash.World;
                     foreach (ModelMesh mesh in model.Meshes)
                     {
                         foreach (ModelMeshPart part in mesh.MeshParts)
@@ -234,8 +234,8 @@ namespace Motoblast
                 if (bill.state != BillboardState.Off)
                 {
                     Vector3 screenPos = Vector3.Transform(bill.Position, View * invertY);
-                    motoGame.spriteBatch.DrawString(adventureFont, bill.text, new Vector2(screenPos.X + 1, screenPos.Y - 1), Color.Black, 0, Vector2.Zero, 0.3f, SpriteEffects.None, screenPos.Z);
-                    motoGame.spriteBatch.DrawString(adventureFont, bill.text, new Vector2(screenPos.X, screenPos.Y), Color.White, 0, Vector2.Zero, 0.3f, SpriteEffects.None, screenPos.Z);
+                    motoGame.spriteBatch.DrawString(comicFont, bill.text, new Vector2(screenPos.X + 1, screenPos.Y - 1), Color.Black, 0, Vector2.Zero, 0.3f, SpriteEffects.None, screenPos.Z);
+                    motoGame.spriteBatch.DrawString(comicFont, bill.text, new Vector2(screenPos.X, screenPos.Y), Color.White, 0, Vector2.Zero, 0.3f, SpriteEffects.None, screenPos.Z);
                 }
             }
             motoGame.spriteBatch.End();

@@ -22,28 +22,28 @@ namespace Motoblast
         /// <param name="textWidth">The maximal width</param>
         public static void BreakString(ref String text, ref SpriteFont font, float textWidth)
         {
-            float font_size = textWidth / (0.025f * font.MeasureString("ABCDEFGHIJKLMNOPQRSTUVWXYZ!1234567890?+-").X);
+            float charsPerLine = textWidth / (0.025f * font.MeasureString("ABCDEFGHIJKLMNOPQRSTUVWXYZ!1234567890?+-").X);
 
-            int sLength = (int)(font_size);
-            int widthLeft = sLength;
+            int lineLength = (int)(charsPerLine);
+            int widthLeft = lineLength;
 
             int length = text.Length;
 
             for (int charCount = 0; ++charCount < length; widthLeft--)
             {
                 if (text[charCount] == '\n')
-                    widthLeft = sLength;
+                    widthLeft = lineLength;
                 if (widthLeft < 3)
                 {
                     if (text[charCount] == ' ')
                     {
                         text = text.Remove(charCount, 1);
                         text = text.Insert(charCount, "\n");
-                        widthLeft = sLength;
+                        widthLeft = lineLength;
                     }
 
                     else if (text[charCount] == '\n')
-                        widthLeft = sLength;
+                        widthLeft = lineLength;
                 }
             }
         }

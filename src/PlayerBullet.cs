@@ -51,7 +51,7 @@ namespace Motoblast
             body.CollidesWith = Params.CWITH_PLAYER_BULLET;
         }
 
-        private bool OnCollision(Fixture geom1, Fixture geom2, Contact contactList)
+        private bool OnCollision(Fixture geom1, Fixture geom2, Contact contact)
         {
             if (geom2.UserData.type == ObjectType.Player)
                 return false;       //no collision with the player

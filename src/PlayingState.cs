@@ -779,20 +779,20 @@ namespace Motoblast
             #endregion
 
             #region Moving
-            float t = (float)(bikeBody.Rotation % (Math.PI * 2));
-            if (t < 0.0f)
-                t = MathHelper.TwoPi - Math.Abs(t) % MathHelper.TwoPi;
+            float bikeRotation = (float)(bikeBody.Rotation % (Math.PI * 2));
+            if (bikeRotation < 0.0f)
+                bikeRotation = MathHelper.TwoPi - Math.Abs(bikeRotation) % MathHelper.TwoPi;
             if (Math.Abs(input.GamePads[Moto.CurrentIndex].ThumbSticks.Left.X) > 0.0f)
             {
-                float error = -PowerCurve(input.GamePads[Moto.CurrentIndex].ThumbSticks.Left.X) * 1.0f * 15000.0f * 10;
+                float torque = -PowerCurve(input.GamePads[Moto.CurrentIndex].ThumbSticks.Left.X) * 1.0f * 15000.0f * 10;
                 if (bikeBody.AngularVelocity > 4.0f)
                 {
-                    if (error > 0)
-                        error = 0;
+                    if (torque > 0)
+                        torque = 0;
                 }
-                else if (bikeBody.AngularVelocity < -4.0f && error < 0)
-                    error = 0;
-                bikeBody.ApplyTorque(error);
+                else if (bikeBody.AngularVelocity < -4.0f && torque < 0)
+                    torque = 0;
+                bikeBody.ApplyTorque(torque);
             }
 
             #endregion
@@ -804,7 +804,7 @@ namespace Motoblast
 
             if (nitroAllowed && throttle > 0.4)
             {
-                if (t < MathHelper.PiOver2 || t > (MathHelper.TwoPi - MathHelper.PiOver2))
+                if (bikeRotation < MathHelper.PiOver2 || bikeRotation > (MathHelper.TwoPi - MathHelper.PiOver2))
                 {
                     Vector3 nitroThrottleOrigin = bikePosition;
                     nitroThrottleOrigin.Y -= 3.0f;

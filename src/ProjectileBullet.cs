@@ -51,7 +51,7 @@ namespace Motoblast
             body.CollidesWith = Params.CWITH_PROJECTILE;
         }
 
-        private bool OnCollision(Fixture geom1, Fixture geom2, Contact contactList)
+        private bool OnCollision(Fixture geom1, Fixture geom2, Contact contact)
         {
             if (geom2.UserData.type == ObjectType.PlayerBullet)
                 return false;       //no collision with other lasers
