@@ -158,14 +158,11 @@ namespace Motoblast
             if (b.ContactList == null)
                 return false;
 
-            Contact con = b.ContactList.Contact;
             {
                 ContactEdge edge = b.ContactList;
 
                 while (edge != null)
                 {
-                    con = edge.Contact;
-
                     {
                         if (edge.Contact.IsTouching())
                         {

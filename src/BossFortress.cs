@@ -91,7 +91,7 @@ namespace Motoblast {
 			body.CollidesWith = Params.CWITH_BOMBER;
 
 			// set mesh tag
-			Model.Meshes[0].Tag = (object)1; // for gatling drawing
+			Model.Meshes[0].Tag = 1; // for gatling drawing
 
 			// take bones of the model
 			mainBone = Model.Bones["mainBone"];

@@ -28,7 +28,7 @@ namespace Motoblast
             this.body.FixtureList[0].OnCollision += new OnCollisionEventHandler(this.OnCollision);
             base.Speed = Params.BOSS_PLANE_SPEED;
             base.RequestDistance = Params.PLANE_REQUEST_WAYPOINT_DISTANCE;
-            base.WayPointYOffset = new Vector2(0f, (float) Params.PLANE_WAYPOINT_OFFSET);
+            base.WayPointYOffset = new Vector2(0f, Params.PLANE_WAYPOINT_OFFSET);
             base.isBoss = true;
             this.body.CollisionCategories = Params.CC_BOMBER;
             this.body.CollidesWith = Params.CWITH_BOMBER;

@@ -54,7 +54,7 @@ namespace Motoblast
         Game OurGame;
         public BulletManager(Game game) : base(game)
         {
-            this.Bullets = new List<Bullet>(8 + MAX_PROJECTILES + 2 + MAX_BOMBS + MAX_MISSILES);
+            this.Bullets = new List<Bullet>(MAX_EXPLOSIVES + MAX_PROJECTILES + MAX_PLAYER_BULLETS + MAX_BOMBS + MAX_MISSILES);
             this.driver = (Driver)this.Game.Services.GetService(typeof(IDriver));
             this.Game.Services.AddService(typeof(IBulletManager), this);
             this.OurGame = game;
@@ -73,22 +73,22 @@ namespace Motoblast
 
             for (int i = 0; i < MAX_EXPLOSIVES; i++)
             {
-                this.Bullets.Add((Bullet)new ExplosiveBullet(Vector3.Zero, Vector3.Zero, false));
+                this.Bullets.Add(new ExplosiveBullet(Vector3.Zero, Vector3.Zero, false));
             }
 
             for (int i = 0; i < MAX_PROJECTILES; i++)
             {
-                this.Bullets.Add((Bullet)new ProjectileBullet(Vector3.Zero, Vector3.Zero, false));
+                this.Bullets.Add(new ProjectileBullet(Vector3.Zero, Vector3.Zero, false));
             }
 
             for (int i = 0; i < MAX_BOMBS; i++)
             {
-                this.Bullets.Add((Bullet)new Bomb(Vector3.Zero, Vector3.Zero, false));
+                this.Bullets.Add(new Bomb(Vector3.Zero, Vector3.Zero, false));
             }
 
             for (int i = 0; i < MAX_PLAYER_BULLETS; i++)
             {
-                this.Bullets.Add((Bullet)new PlayerBullet(Vector3.Zero, Vector3.Zero, false));
+                this.Bullets.Add(new PlayerBullet(Vector3.Zero, Vector3.Zero, false));
             }
 
             this.particleManager = (ParticleManager)Game.Services.GetService(typeof(IParticleManager));

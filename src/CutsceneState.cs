@@ -94,8 +94,8 @@ namespace Motoblast
 
                 imagePos.Height = (int)Math.Ceiling((IMAGEHEIGHT * imagePos.Width / IMAGEWIDTH) * 1f);
 
-                imagePos.X = (int)MathHelper.Lerp(startPos.X, targetPos.X, imagePos.Width / 900.0f);
-                imagePos.Y = (int)MathHelper.Lerp(startPos.Y, targetPos.Y, imagePos.Width / 900.0f);
+                imagePos.X = (int)MathHelper.Lerp(startPos.X, targetPos.X, imagePos.Width / (float)IMAGEWIDTH);
+                imagePos.Y = (int)MathHelper.Lerp(startPos.Y, targetPos.Y, imagePos.Width / (float)IMAGEWIDTH);
             }
             else
             {

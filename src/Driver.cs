@@ -187,7 +187,7 @@ namespace Motoblast
             bike.Bike_b.IsBullet = true;
             bike.Bike_b.Tag = "bike";
 
-            verticesTypes = new char[ (int)bike.Bike_b.FixtureList.Count ][];
+            verticesTypes = new char[ bike.Bike_b.FixtureList.Count ][];
 
             for (int i = 0; i < bike.Bike_b.FixtureList.Count; i++)
             {
@@ -350,7 +350,7 @@ namespace Motoblast
         {
             bike_m = Game.Content.Load<Model>("Models\\anim");
             effect = Game.Content.Load<Microsoft.Xna.Framework.Graphics.Effect>("Effects\\AmbientTexture");
-            effect.Parameters["AmbientColor"].SetValue((float)0.8);
+            effect.Parameters["AmbientColor"].SetValue(0.8f);
             bike_t = Game.Content.Load<Texture2D>("Textures\\juliebike");
 
             centerCube = new CubePrimitive(base.GraphicsDevice, 1.0f);
@@ -393,7 +393,7 @@ namespace Motoblast
             startComputationEvent.WaitOne();
             if (Enabled)
             {
-                timeAccumulator = (float)Math.Min(timeAccumulator + elapsed, 0.05f);
+                timeAccumulator = Math.Min(timeAccumulator + elapsed, 0.05f);
                 oldPosition = position;
                 while (timeAccumulator > timeStep)
                 {
@@ -414,7 +414,6 @@ namespace Motoblast
             }
             ContactEdge cL = b.ContactList;
             System.Diagnostics.Debug.WriteLine(cL.Contact);
-            Contact c = cL.Contact;
             while (true)
             {
                 if (cL.Contact.IsTouching())
@@ -435,7 +434,6 @@ namespace Motoblast
                 }
                 cL = cL.Next;
                 if (cL == null) break;
-                c = cL.Contact;
             }
             return false;
         }

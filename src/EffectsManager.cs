@@ -258,7 +258,7 @@ namespace Motoblast
                 ScrapPiece scr = FindDeactivatedPiece(ScrapType.Small);
                 if (scr != null)
                  {
-                    Vector3 newVel = Vector3.Transform(basicVel, Matrix.CreateRotationZ(((float)i - 6) * 0.05f)) * speedVector[++speedIndex % speedVector.Length];
+                    Vector3 newVel = Vector3.Transform(basicVel, Matrix.CreateRotationZ((i - 6) * 0.05f)) * speedVector[++speedIndex % speedVector.Length];
                     newVel.Z = speedIndex %2 * 3;
                     scr.Activate(ref origin, ref newVel);
                     scr.groundLevel = origin.Y;
@@ -278,7 +278,7 @@ namespace Motoblast
                 ScrapPiece scr = FindDeactivatedPiece(ScrapType.Medium);
                 if (scr != null)
                 {
-                    Vector3 newVel = Vector3.Transform(basicVel, Matrix.CreateRotationZ(((float)i - 4) * 0.1f)) * speedVector[++speedIndex % speedVector.Length];
+                    Vector3 newVel = Vector3.Transform(basicVel, Matrix.CreateRotationZ((i - 4) * 0.1f)) * speedVector[++speedIndex % speedVector.Length];
                     newVel.Z = speedIndex % 2 * 8;
                     scr.Activate(ref origin, ref newVel);
                     scr.groundLevel = origin.Y;
@@ -289,7 +289,7 @@ namespace Motoblast
                 ScrapPiece scr = FindDeactivatedPiece(ScrapType.Large);
                 if (scr != null)
                 {
-                    Vector3 newVel = Vector3.Transform(basicVel, Matrix.CreateRotationZ(((float)i - 4) * 0.1f + 0.1f)) * speedVector[++speedIndex % speedVector.Length];
+                    Vector3 newVel = Vector3.Transform(basicVel, Matrix.CreateRotationZ((i - 4) * 0.1f + 0.1f)) * speedVector[++speedIndex % speedVector.Length];
                     newVel.Z = speedIndex % 2 * 8;
                     scr.Activate(ref origin, ref newVel);
                     scr.groundLevel = origin.Y;

@@ -481,11 +481,7 @@ namespace Motoblast
                             
                             case EnemyType.Bomber:
                             {
-                                Vector3 offset;
-                                offset.X = -5;
-                                offset.Y = 10;
-                                offset.Z = 0;
-                                position = enemy.Position + offset;
+                                position = enemy.Position + new Vector3(-5, 10, 0);
                                 particleManager.AddBurningTrailParticle(ref position);
                                 break;
                             }
@@ -682,7 +678,7 @@ namespace Motoblast
 
             if (terrainHullIndx < terrainHull.Count - 1)
             {
-                waypoint.Y += (float)Math.Abs(terrainHull[terrainHullIndx].Y - terrainHull[terrainHullIndx + 1].Y) / 2f;
+                waypoint.Y += Math.Abs(terrainHull[terrainHullIndx].Y - terrainHull[terrainHullIndx + 1].Y) / 2f;
             }
 
             eny.WayPoint = waypoint;

@@ -276,12 +276,12 @@ namespace Motoblast
                 if (heliState == HeliState.TurningLeft)
                 {
                     helicopterZRotationValue += MathHelper.Pi * elapsed / turnTime;
-                    this.body.Position += new Vector2((float)(turnManeuvreTime - turnTime / 2) * -0.6f, 0.1f) * elapsed * 200;
+                    this.body.Position += new Vector2((turnManeuvreTime - turnTime / 2) * -0.6f, 0.1f) * elapsed * 200;
                 }
                 else
                 {
                     helicopterZRotationValue += MathHelper.Pi * elapsed / turnTime;
-                    this.body.Position += new Vector2((float)(turnManeuvreTime - turnTime / 2) * 0.6f, 0.1f) * elapsed * 200;
+                    this.body.Position += new Vector2((turnManeuvreTime - turnTime / 2) * 0.6f, 0.1f) * elapsed * 200;
                 }
             }
             else

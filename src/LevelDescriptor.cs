@@ -154,7 +154,7 @@ namespace Motoblast
             int y;
 
             //opening the file for level creation
-            XDocument document = new XDocument();
+            XDocument document;
             using Stream stream = TitleContainer.OpenStream(filename);
             document = XDocument.Load(stream);
             XElement levelfile = document.Element("level");
@@ -342,7 +342,7 @@ namespace Motoblast
             {
                 for (int i = 0; i < terrainHull.Count - 1; i+=1)
                 {
-                    if (terrainHull[i].X < (float)a.position.X)
+                    if (terrainHull[i].X < a.position.X)
                     {
                         // Lerp towards the next one according to x distance.
                         a.position.Y = MathHelper.Lerp(terrainHull[i].Y, terrainHull[i + 1].Y, (a.position.X - terrainHull[i].X) / (terrainHull[i + 1].X - terrainHull[i].X));

@@ -393,8 +393,7 @@ namespace Motoblast
             GraphicsDevice.BlendState = BlendState.Opaque;
             GraphicsDevice.DepthStencilState = DepthStencilState.DepthRead;
 
-            Matrix t = Matrix.Identity;
-            effect.Parameters["World"].SetValue(t);
+            effect.Parameters["World"].SetValue(Matrix.Identity);
             effect.Parameters["View"].SetValue(View);
             effect.Parameters["Projection"].SetValue(Projection);
 

@@ -96,10 +96,8 @@ namespace Motoblast
         
         public override void Draw(GameTime gameTime)
         {
-            Vector2 origin = new Vector2(0, 0);
-
             OurGame.spriteBatch.Begin();
-            OurGame.spriteBatch.Draw(texture, origin, Color.White);
+            OurGame.spriteBatch.Draw(texture, Vector2.Zero, Color.White);
             OurGame.spriteBatch.DrawString(comicFont, loadingDrawText, loadingPosition, Color.Black);
             OurGame.spriteBatch.DrawString(comicFont, missionGoalText, goalPosition, Color.Black, -0.15f, Vector2.Zero,missionGoalTextSize,SpriteEffects.None,0);
             OurGame.spriteBatch.DrawString(comicFont, missionHintText, hintsPosition, Color.Black,0,Vector2.Zero,0.6f,SpriteEffects.None,0);
@@ -116,8 +114,7 @@ namespace Motoblast
             {
                 loadingDrawText.Length = 0;
                 loadingDrawText.AppendLine(loadingText);
-                TimeSpan t = gameTime.TotalGameTime;
-                switch (t.Seconds % 3)
+                switch (gameTime.TotalGameTime.Seconds % 3)
                 {
                     case 0:
                         loadingDrawText.Remove(7, 3);

@@ -39,7 +39,7 @@ namespace Motoblast
                 AttackOrigin = new Vector3(Position.X + 12, Position.Y - 5, 0);
             }
 
-            AttackDirection = (playerPosition + (playerSpeed * (float)(150 * magazine - 300))) - Position + attackDisplacement;
+            AttackDirection = (playerPosition + (playerSpeed * (150 * magazine - 300))) - Position + attackDisplacement;
 
             if (AttackDirection.LengthSquared() > 0.0f)
                 AttackDirection = Vector3.Normalize (AttackDirection) * 3;

@@ -276,9 +276,9 @@ namespace Motoblast {
 			posHeader = new Rectangle(GraphicsDevice.Viewport.TitleSafeArea.Left, GraphicsDevice.Viewport.TitleSafeArea.Top,
 				(int)(comicFont.MeasureString(menuTitle).X + comicFont.MeasureString("i").X), (int)(comicFont.LineSpacing * 1.3f));
 
-			posMenuEntries = new Vector2(GraphicsDevice.Viewport.TitleSafeArea.Left + 5, GraphicsDevice.Viewport.TitleSafeArea.Top + (int)(adventureFont.LineSpacing * 2));
+			posMenuEntries = new Vector2(GraphicsDevice.Viewport.TitleSafeArea.Left + 5, GraphicsDevice.Viewport.TitleSafeArea.Top + adventureFont.LineSpacing * 2);
 			if (entries.Length < 10) {
-				lineSpacing = new Vector2(0, (int)adventureFont.LineSpacing);
+				lineSpacing = new Vector2(0, adventureFont.LineSpacing);
 			}
 			else {
 				lineSpacing = new Vector2(0, adventureFont.LineSpacing * 0.6f);

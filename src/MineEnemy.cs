@@ -90,7 +90,7 @@ namespace Motoblast
 
             foreach (Body body in Physics.PhysicsWorld.BodyList)
             {
-                if ((object)body.Tag == (object)"bike")
+                if (body.Tag == (object)"bike")
                 {
                     Vector2 bodyPosition = body.Position;
                     if (explosionArea.Contains(ref bodyPosition))

@@ -87,8 +87,8 @@ namespace Motoblast
             playerPosition += new Vector3(10f, 4f, 0);
             Vector3 linearVelocity = Vector3.Zero;
             float angularVelocity = 0;
-            float angle = body.Rotation % (MathHelper.PiOver2 * 4);
-            if (angle < 0) angle = MathHelper.PiOver2 * 4 - Math.Abs(angle) % (MathHelper.PiOver2 * 4);
+            float angle = body.Rotation % MathHelper.TwoPi;
+            if (angle < 0) angle = MathHelper.TwoPi - Math.Abs(angle) % MathHelper.TwoPi;
             float distanceSquared = (playerPosition - Position).LengthSquared();
             if (distanceSquared > 200 && guided)
             {
@@ -117,7 +117,7 @@ namespace Motoblast
         private void SetDrawingPosition(float elapsed)
         {
             float timeAccumulator = Driver.timeAccumulator;
-            int n = (int)Math.Ceiling((double)((elapsed - timeAccumulator) / 10f)) + 1;
+            int n = (int)Math.Ceiling((elapsed - timeAccumulator) / 10f) + 1;
             float alpha = ((n - 1) * 10 + timeAccumulator) / (n * 10);
             Vector3 drawingPosition = alpha * new Vector3(body.Position, 0) + (1.0f - alpha) * Position;
             Position = new Vector3(body.Position.X, body.Position.Y, 0);

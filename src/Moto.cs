@@ -211,31 +211,26 @@ namespace Motoblast
 
         private void graphics_PreparingDeviceSettings(object sender, PreparingDeviceSettingsEventArgs e)
         {
-            PresentationParameters pp = e.GraphicsDeviceInformation.PresentationParameters;
         }
 
 
          public static bool[] UpdateScores(int level, int longestCombo, int highestComboScore, int missionScore, char missionRating)
         {
             bool[] newHighscore = new bool[3];
-            bool newScores = false;
             if (longestCombo > Moto.longestCombo)
             {
                 Moto.longestCombo = longestCombo;
                 newHighscore[0] = true;
-                newScores = true;
             }
             if (highestComboScore > Moto.highestComboScore)
             {
                 Moto.highestComboScore = highestComboScore;
                 newHighscore[1] = true;
-                newScores = true;
             }
             if (missionScore > missionScores[level])
             {
                 missionScores[level] = missionScore;
                 newHighscore[2] = true;
-                newScores = true;
                 missionRatings[level] = missionRating;
             }
             return newHighscore;

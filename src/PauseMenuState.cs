@@ -312,7 +312,7 @@ namespace Motoblast
             if (dead)
             {
                 changeSelected(1);
-                entryColors[0] = Color.Gray;
+                entryColors[(int)EntrySelect.ResumeGame] = Color.Gray;
             }
 
             MissionGoalText = missionGoalText;

@@ -423,7 +423,7 @@ namespace Motoblast
             bikeBody.LinearVelocity = recentBikeSpeed;
             motoGame.Camera.Position = new Vector3(recentBikePosition.X, recentBikePosition.Y, INITIALDISTANCE);
             trickText = new List<string>();
-            comboScoreText = new string(' ', 0);
+            comboScoreText = string.Empty;
             nitroAmount = recentNitroAmount;
             crashedAndReset = false;
             if (recentCheckpointIndex == 0)
@@ -528,7 +528,7 @@ namespace Motoblast
             nitroBarTextureRatio = 100.0f / nitroBarWidth;
             comboPosition = new Rectangle((int)hudBackgroundPosition.X + 89, (int)hudBackgroundPosition.Y + 56, comboBarWidth, comboBarHeight);
             comboGlowPosition = new Rectangle(comboPosition.X - 3, comboPosition.Y - 3, comboPosition.Width + 6, comboPosition.Height + 6);
-            bossHealthBarPosition = new Rectangle((int)(viewport.Center.X) - healthBarWidth / 2, viewport.Top + 40,
+            bossHealthBarPosition = new Rectangle(viewport.Center.X - healthBarWidth / 2, viewport.Top + 40,
                 healthBarWidth, healthBarHeight);
             flipTextRectangle = new Rectangle(viewport.Center.X - (int)(viewport.Width * 0.2f), viewport.Bottom - (int)(viewport.Height * 0.25f),
                 (int)(viewport.Width * 0.4f), (int)(viewport.Width * 0.04f));
@@ -878,7 +878,7 @@ namespace Motoblast
                     if (secondsLeft < -2.0f)
                     {
                         missionState = MissionState.Lost;
-                        timeUntilEndLevel = TimeSpan.FromSeconds(0.0);
+                        timeUntilEndLevel = TimeSpan.Zero;
                     }
                 }
 
@@ -892,7 +892,7 @@ namespace Motoblast
                     if (timeLimitSeconds < 0)
                     {
                         missionState = MissionState.Lost;
-                        HelperFunctions.BreakString(ref missionFailText, ref adventureFont, (float)viewport.Width);
+                        HelperFunctions.BreakString(ref missionFailText, ref adventureFont, viewport.Width);
                         MissionStateText = missionFailText;
                         timeUntilEndLevel = TimeSpan.FromSeconds(2.0);
                     }
@@ -940,7 +940,7 @@ namespace Motoblast
                     if (Math.Min(terrainHull[terrainHullIndex].Y, terrainHull[terrainHullIndex + 1].Y) > bikePosition.Y + 1000.0f)
                     {
                         missionState = MissionState.Lost;
-                        timeUntilEndLevel = TimeSpan.FromSeconds(0.0);
+                        timeUntilEndLevel = TimeSpan.Zero;
                     }
                 }
                 // Add new checkpoint?
@@ -955,7 +955,7 @@ namespace Motoblast
                             MissionStateText = "Mission accomplished!";
                         else
                         {
-                            HelperFunctions.BreakString(ref missionFailText, ref adventureFont, (float)viewport.Width);
+                            HelperFunctions.BreakString(ref missionFailText, ref adventureFont, viewport.Width);
                             MissionStateText = missionFailText;
                         }
                         timeUntilEndLevel = TimeSpan.FromSeconds(2.0);
@@ -1261,9 +1261,7 @@ namespace Motoblast
 
             physics.RayCast(new FarseerPhysics.Dynamics.RayCastCallback(this.RayCastCallback), point1, point2);
 
-            Vector2 q = (1.0f - laserFraction) * point1 + point2 * laserFraction;
-
-            return q;
+            return (1.0f - laserFraction) * point1 + point2 * laserFraction;
         }
 
         public float RayCastCallback(FarseerPhysics.Dynamics.Fixture fixture, Vector2 point, Vector2 normal, float fraction)
@@ -1456,7 +1454,7 @@ namespace Motoblast
             motoGame.Camera.Position = new Vector3(bikePosition.X + 100, bikePosition.Y, INITIALDISTANCE);
             motoGame.Camera.bikePosition = new Vector3(bikePosition.X + 100, bikePosition.Y, INITIALDISTANCE);
             trickText = new List<string>();
-            comboScoreText = new string(' ', 0);
+            comboScoreText = string.Empty;
             audioManager.Play("motobikeStart");
             audioManager.StopPlayList();
             audioManager.StartPlayList(new string[] { "musicpulse" });
@@ -1598,7 +1596,7 @@ namespace Motoblast
             {
                 relevantEnemyNotKilled = true;
                 missionState = MissionState.Lost;
-                HelperFunctions.BreakString(ref missionFailText, ref adventureFont, (float)viewport.Width);
+                HelperFunctions.BreakString(ref missionFailText, ref adventureFont, viewport.Width);
                 MissionStateText = missionFailText;
                 timeUntilEndLevel = TimeSpan.FromSeconds(2.0);
             }

@@ -73,7 +73,7 @@ namespace Motoblast
             }
             if (difficultyHardUnlocked == false && this.selected != (int)EntrySelect.Hard)
             {
-                this.entryColors[2] = Color.Gray;
+                this.entryColors[(int)EntrySelect.Hard] = Color.Gray;
             }
             if (ButtonHandler.WasButtonPressed(Moto.CurrentIndex, Buttons.Back) || ButtonHandler.WasButtonPressed(Moto.CurrentIndex, Buttons.B))
             {
@@ -99,7 +99,7 @@ namespace Motoblast
                 this.difficultyHardUnlocked = true;
             if(difficultyHardUnlocked == false)
             {
-                this.entryColors[2] = Color.Gray;
+                this.entryColors[(int)EntrySelect.Hard] = Color.Gray;
             }
             
         }

@@ -81,10 +81,10 @@ namespace Motoblast
 
         private void SetSound()
         {
-            base.audioManager.SetVolume("MenuMusic", ((float) Moto.menuMusicVolume) / 100f);
-            base.audioManager.SetVolume("Dialog", ((float) Moto.dialogVolume) / 100f);
-            base.audioManager.SetVolume("Default", ((float) Moto.soundEffectsVolume) / 100f);
-            base.audioManager.SetVolume("Music", ((float) Moto.gameMusicVolume) / 100f);
+            base.audioManager.SetVolume("MenuMusic", Moto.menuMusicVolume / 100f);
+            base.audioManager.SetVolume("Dialog", Moto.dialogVolume / 100f);
+            base.audioManager.SetVolume("Default", Moto.soundEffectsVolume / 100f);
+            base.audioManager.SetVolume("Music", Moto.gameMusicVolume / 100f);
         }
 
         private void ShowHighscore()

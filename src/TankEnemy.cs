@@ -138,7 +138,7 @@ namespace Motoblast
 
 
             // Linear approach to keep the enemy moving with constant speed
-            float dx = (float) (1.0f - velocity.Length());
+            float dx = 1.0f - velocity.Length();
             forceIntegrator += dx * 0.05f;
             if (dx < 0)
                 forceIntegrator *= 0.25f;
